@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Obsalin.Shared;
+using Obsalin.Shared.Models;
+using Sunny.UI;
+
+namespace Obsalin;
+
+public partial class FrmEncuentra24CostaRica : FrmWithCallBack
+{
+	private async void InitializeBrowser()
+	{
+		int stepNumber = 0;
+		try
+		{
+			stepNumber = 1;
+			await SetDataList(false);
+			stepNumber = 2;
+			int totalPages = 10000;
+			int currentPage = 0;
+			while (currentPage < totalPages / 100)
+			{
+				if (Browser != null)
+				{
+					break;
+				}
+				await Task.Delay(100);
+				currentPage++;
+			}
+			stepNumber = 3;
+			await Browser.InitBrowser();
+		}
+		catch (Exception ex)
+		{
+			AddLog(string.Format("{0} - {1}", stepNumber, ex.Message), "EXCEPTION", true);
+		}
+	}
+
+	private async void BtnProsesClicked()
+	{
+		int num = 0;
+		try
+		{
+			num = 1;
+			if (string.IsNullOrEmpty(((Control)SaveToList).Text))
+			{
+				ShowWarningDialog(BaseConfig<FormTranslations>.Current.SelectListBeforeStart, false);
+				return;
+			}
+			num = 2;
+			((Control)BtnProses).Enabled = false;
+			num = 3;
+			Session.Category = ((Control)Category).Text;
+			Session.TargetLimit = Convert.ToInt32(((Control)LimitResults).Text);
+			Session.IsDebug = IsDebug.Checked;
+			Session.IsLoadImage = IsLoadImages.Checked;
+			num = 4;
+			Session.LastProcess = "";
+			AddLog(BaseConfig<FormTranslations>.Current.Starting, "INFO", true);
+			((dynamic)FrmMenu).CreateRecordSession(Account, "S");
+			Log.ClearData();
+			Result.ClearData();
+			Session.Targets.Clear();
+			if (((Control)LimitResults).Text == "0")
+			{
+				((Control)LimitResults).Text = "10";
+			}
+			Session.SearchKeyword = "";
+			Session.Category = ((Control)Category).Text;
+			Session.TargetLimit = Convert.ToInt32(((Control)LimitResults).Text);
+			Session.ListIds = TreeviewHelper.Descendants(SaveToList.Nodes).Where((TreeNode n) => n.Checked).Select((TreeNode n) => n.Name).ToList();
+			Session.ListIdsStr = TreeviewHelper.Descendants(SaveToList.Nodes).Where((TreeNode n) => n.Checked).Select((TreeNode n) => n.Text).ToList();
+			Session.IsDebug = IsDebug.Checked;
+			((Control)Category).Enabled = false;
+			((Control)LimitResults).Enabled = false;
+			((Control)SaveToList).Enabled = false;
+			((Control)BtnAddList).Enabled = false;
+			((Control)BtnRefreshList).Enabled = false;
+			((Control)BtnOtherOptions).Enabled = false;
+			((Control)BtnActions).Enabled = false;
+			((Control)Progres).Visible = false;
+			((Control)BtnExportToExcel).Visible = Result.Datas.Count > 0;
+			Session.Page = 1;
+			Session.ScrollKe = 1;
+			Session.IsProcessing = true;
+			Session.IsStopScroll = false;
+			((Control)BtnProses).Text = BaseConfig<FormTranslations>.Current.Stop;
+			Session.JmlInsert = 0;
+			Session.JmlUpdate = 0;
+			Session.JmlIgnored = 0;
+			num = 5;
+			timerSaveSetting.Enabled = true;
+			timerSaveToDb.Enabled = true;
+			Session.LastUpdate = DateTime.Now;
+			SaveSession(false);
+			num = 6;
+			await Browser.InitDriver("");
+		}
+		catch (Exception ex)
+		{
+			AddLog(string.Format("{0} - {1}", num, ex.Message), "EXCEPTION", true);
+		}
+	}
+}
