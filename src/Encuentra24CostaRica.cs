@@ -74,6 +74,18 @@ namespace Obsalin
             Logs = logs;
             LastUpdate = DateTime.UtcNow;
         }
+
+        /// <summary>Ends this session's run; with close, the form closes too.</summary>
+        public void Destroy(Form form, bool close)
+        {
+            IsProcessing = false;
+            IsStopScroll = true;
+            LastUpdate = DateTime.UtcNow;
+            if (close)
+            {
+                form.Close();
+            }
+        }
     }
 
     public class OlxUser

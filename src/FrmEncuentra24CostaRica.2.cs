@@ -26,7 +26,7 @@ namespace Obsalin {
                 BtnProses.Enabled = true;
                 timerSaveSetting.Enabled = true;
                 timerSaveToDb.Enabled = true;
-                GetDetail();
+                ToolExtract();
             }
         }
         void HideWaitingIndicator() {

@@ -33,7 +33,7 @@ namespace Obsalin
                     Result.Datas = Session.Results;
                     Result.AdaPerubahan = !true;
 
-                    FrmMenu.DoLogin(Account, Result.Datas.Count.ToString());
+                    ((dynamic)FrmMenu).DoLogin(Account, Result.Datas.Count.ToString());
                     timerSaveSetting.Enabled = true;
 
                     await Browser.InitDriver(string.Empty);

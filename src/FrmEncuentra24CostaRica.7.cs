@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Sunny.UI;
-using Serenity.Services;
 using WebView2.DevTools.Dom;
 using Newtonsoft.Json;
 

@@ -4,7 +4,6 @@ namespace Obsalin
     using AngleSharp.Html.Parser;
     using Microsoft.CSharp.RuntimeBinder;
     using Newtonsoft.Json;
-    using Serenity.ComponentModel;
     using Sunny.UI;
     using System;
     using System.Collections.Generic;

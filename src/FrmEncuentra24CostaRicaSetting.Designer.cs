@@ -1,0 +1,315 @@
+namespace Obsalin
+{
+    partial class FrmEncuentra24CostaRicaSetting
+    {
+        private void InitializeComponent()
+        {
+            this.Tab1 = new Sunny.UI.UITabControl();
+            this.TabOptions = new System.Windows.Forms.TabPage();
+            this.TabFilters = new System.Windows.Forms.TabPage();
+            this.LblLogin = new Sunny.UI.UILabel();
+            this.LblUsername = new Sunny.UI.UILabel();
+            this.Username = new Sunny.UI.UITextBox();
+            this.LblPassword = new Sunny.UI.UILabel();
+            this.Password = new Sunny.UI.UITextBox();
+            this.LblOptions = new Sunny.UI.UILabel();
+            this.IsSaveOnlyHasPhone = new Sunny.UI.UICheckBox();
+            this.LblPhoneFormat = new Sunny.UI.UILabel();
+            this.PhoneFormat = new Sunny.UI.UIComboBox();
+            this.LblFilterPhoneInitial = new Sunny.UI.UILabel();
+            this.FilterPhoneInitial = new Sunny.UI.UITextBox();
+            this.FilterPhoneInitialInfo = new Sunny.UI.UILabel();
+            this.LblInterval = new Sunny.UI.UILabel();
+            this.LblIntervalList = new Sunny.UI.UILabel();
+            this.IntervalListMin = new Sunny.UI.UITextBox();
+            this.uiLabel11 = new Sunny.UI.UILabel();
+            this.IntervalListMax = new Sunny.UI.UITextBox();
+            this.LblSecond1 = new Sunny.UI.UILabel();
+            this.LblIntervalNextPage = new Sunny.UI.UILabel();
+            this.IntervalNextPageMin = new Sunny.UI.UITextBox();
+            this.uiLabel7 = new Sunny.UI.UILabel();
+            this.IntervalNextPageMax = new Sunny.UI.UITextBox();
+            this.LblSecond2 = new Sunny.UI.UILabel();
+            this.LblIntervalDetail = new Sunny.UI.UILabel();
+            this.IntervalDetailMin = new Sunny.UI.UITextBox();
+            this.uiLabel1 = new Sunny.UI.UILabel();
+            this.IntervalDetailMax = new Sunny.UI.UITextBox();
+            this.LblSecond3 = new Sunny.UI.UILabel();
+            this.BtnReset = new Sunny.UI.UISymbolButton();
+            this.LblFilterUrls = new Sunny.UI.UILabel();
+            this.FilterUrls = new Sunny.UI.UITextBox();
+            this.Tab1.SuspendLayout();
+            this.TabOptions.SuspendLayout();
+            this.TabFilters.SuspendLayout();
+            this.SuspendLayout();
+            //
+            // Tab1
+            //
+            this.Tab1.Controls.Add(this.TabOptions);
+            this.Tab1.Controls.Add(this.TabFilters);
+            this.Tab1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.Tab1.Name = "Tab1";
+            //
+            // TabOptions
+            //
+            this.TabOptions.Controls.Add(this.LblLogin);
+            this.TabOptions.Controls.Add(this.LblUsername);
+            this.TabOptions.Controls.Add(this.Username);
+            this.TabOptions.Controls.Add(this.LblPassword);
+            this.TabOptions.Controls.Add(this.Password);
+            this.TabOptions.Controls.Add(this.LblOptions);
+            this.TabOptions.Controls.Add(this.IsSaveOnlyHasPhone);
+            this.TabOptions.Controls.Add(this.LblPhoneFormat);
+            this.TabOptions.Controls.Add(this.PhoneFormat);
+            this.TabOptions.Controls.Add(this.LblFilterPhoneInitial);
+            this.TabOptions.Controls.Add(this.FilterPhoneInitial);
+            this.TabOptions.Controls.Add(this.FilterPhoneInitialInfo);
+            this.TabOptions.Controls.Add(this.LblInterval);
+            this.TabOptions.Controls.Add(this.LblIntervalList);
+            this.TabOptions.Controls.Add(this.IntervalListMin);
+            this.TabOptions.Controls.Add(this.uiLabel11);
+            this.TabOptions.Controls.Add(this.IntervalListMax);
+            this.TabOptions.Controls.Add(this.LblSecond1);
+            this.TabOptions.Controls.Add(this.LblIntervalNextPage);
+            this.TabOptions.Controls.Add(this.IntervalNextPageMin);
+            this.TabOptions.Controls.Add(this.uiLabel7);
+            this.TabOptions.Controls.Add(this.IntervalNextPageMax);
+            this.TabOptions.Controls.Add(this.LblSecond2);
+            this.TabOptions.Controls.Add(this.LblIntervalDetail);
+            this.TabOptions.Controls.Add(this.IntervalDetailMin);
+            this.TabOptions.Controls.Add(this.uiLabel1);
+            this.TabOptions.Controls.Add(this.IntervalDetailMax);
+            this.TabOptions.Controls.Add(this.LblSecond3);
+            this.TabOptions.Controls.Add(this.BtnReset);
+            this.TabOptions.Name = "TabOptions";
+            //
+            // TabFilters
+            //
+            this.TabFilters.Controls.Add(this.LblFilterUrls);
+            this.TabFilters.Controls.Add(this.FilterUrls);
+            this.TabFilters.Name = "TabFilters";
+            //
+            // LblLogin
+            //
+            this.LblLogin.Location = new System.Drawing.Point(10, 10);
+            this.LblLogin.Name = "LblLogin";
+            this.LblLogin.Size = new System.Drawing.Size(400, 22);
+            this.LblLogin.Text = "Login";
+            //
+            // LblUsername
+            //
+            this.LblUsername.Location = new System.Drawing.Point(10, 38);
+            this.LblUsername.Name = "LblUsername";
+            this.LblUsername.Size = new System.Drawing.Size(130, 22);
+            this.LblUsername.Text = "Username";
+            //
+            // Username
+            //
+            this.Username.Location = new System.Drawing.Point(150, 36);
+            this.Username.Name = "Username";
+            this.Username.Size = new System.Drawing.Size(250, 25);
+            //
+            // LblPassword
+            //
+            this.LblPassword.Location = new System.Drawing.Point(10, 68);
+            this.LblPassword.Name = "LblPassword";
+            this.LblPassword.Size = new System.Drawing.Size(130, 22);
+            this.LblPassword.Text = "Password";
+            //
+            // Password
+            //
+            this.Password.Location = new System.Drawing.Point(150, 66);
+            this.Password.Name = "Password";
+            this.Password.Size = new System.Drawing.Size(250, 25);
+            this.Password.UseSystemPasswordChar = true;
+            //
+            // LblOptions
+            //
+            this.LblOptions.Location = new System.Drawing.Point(10, 104);
+            this.LblOptions.Name = "LblOptions";
+            this.LblOptions.Size = new System.Drawing.Size(400, 22);
+            this.LblOptions.Text = "Options";
+            //
+            // IsSaveOnlyHasPhone
+            //
+            this.IsSaveOnlyHasPhone.Location = new System.Drawing.Point(10, 130);
+            this.IsSaveOnlyHasPhone.Name = "IsSaveOnlyHasPhone";
+            this.IsSaveOnlyHasPhone.Size = new System.Drawing.Size(400, 25);
+            this.IsSaveOnlyHasPhone.Text = "Save only leads that have a phone";
+            this.IsSaveOnlyHasPhone.CheckedChanged += new System.EventHandler(this.IsSaveOnlyHasPhone_CheckedChanged);
+            //
+            // LblPhoneFormat
+            //
+            this.LblPhoneFormat.Location = new System.Drawing.Point(10, 162);
+            this.LblPhoneFormat.Name = "LblPhoneFormat";
+            this.LblPhoneFormat.Size = new System.Drawing.Size(130, 22);
+            this.LblPhoneFormat.Text = "Phone format";
+            //
+            // PhoneFormat
+            //
+            this.PhoneFormat.Location = new System.Drawing.Point(150, 160);
+            this.PhoneFormat.Name = "PhoneFormat";
+            this.PhoneFormat.Size = new System.Drawing.Size(250, 28);
+            this.PhoneFormat.Items.AddRange(AppSettings.PhoneFormats);
+            this.PhoneFormat.SelectedIndexChanged += new System.EventHandler(this.PhoneFormat_SelectedIndexChanged);
+            //
+            // LblFilterPhoneInitial
+            //
+            this.LblFilterPhoneInitial.Location = new System.Drawing.Point(10, 196);
+            this.LblFilterPhoneInitial.Name = "LblFilterPhoneInitial";
+            this.LblFilterPhoneInitial.Size = new System.Drawing.Size(130, 22);
+            this.LblFilterPhoneInitial.Text = "Phone initials";
+            //
+            // FilterPhoneInitial
+            //
+            this.FilterPhoneInitial.Location = new System.Drawing.Point(150, 194);
+            this.FilterPhoneInitial.Name = "FilterPhoneInitial";
+            this.FilterPhoneInitial.Size = new System.Drawing.Size(250, 25);
+            this.FilterPhoneInitial.TextChanged += new System.EventHandler(this.FilterPhoneInitial_TextChanged);
+            //
+            // FilterPhoneInitialInfo
+            //
+            this.FilterPhoneInitialInfo.Location = new System.Drawing.Point(150, 222);
+            this.FilterPhoneInitialInfo.Name = "FilterPhoneInitialInfo";
+            this.FilterPhoneInitialInfo.Size = new System.Drawing.Size(400, 22);
+            //
+            // LblInterval
+            //
+            this.LblInterval.Location = new System.Drawing.Point(10, 256);
+            this.LblInterval.Name = "LblInterval";
+            this.LblInterval.Size = new System.Drawing.Size(400, 22);
+            this.LblInterval.Text = "Interval";
+            //
+            // LblIntervalList
+            //
+            this.LblIntervalList.Location = new System.Drawing.Point(10, 284);
+            this.LblIntervalList.Name = "LblIntervalList";
+            this.LblIntervalList.Size = new System.Drawing.Size(130, 22);
+            //
+            // IntervalListMin
+            //
+            this.IntervalListMin.Location = new System.Drawing.Point(150, 282);
+            this.IntervalListMin.Name = "IntervalListMin";
+            this.IntervalListMin.Size = new System.Drawing.Size(50, 25);
+            //
+            // uiLabel11
+            //
+            this.uiLabel11.Location = new System.Drawing.Point(205, 284);
+            this.uiLabel11.Name = "uiLabel11";
+            this.uiLabel11.Size = new System.Drawing.Size(12, 22);
+            this.uiLabel11.Text = "-";
+            //
+            // IntervalListMax
+            //
+            this.IntervalListMax.Location = new System.Drawing.Point(220, 282);
+            this.IntervalListMax.Name = "IntervalListMax";
+            this.IntervalListMax.Size = new System.Drawing.Size(50, 25);
+            //
+            // LblSecond1
+            //
+            this.LblSecond1.Location = new System.Drawing.Point(280, 284);
+            this.LblSecond1.Name = "LblSecond1";
+            this.LblSecond1.Size = new System.Drawing.Size(120, 22);
+            this.LblSecond1.Text = "seconds";
+            //
+            // LblIntervalNextPage
+            //
+            this.LblIntervalNextPage.Location = new System.Drawing.Point(10, 316);
+            this.LblIntervalNextPage.Name = "LblIntervalNextPage";
+            this.LblIntervalNextPage.Size = new System.Drawing.Size(130, 22);
+            //
+            // IntervalNextPageMin
+            //
+            this.IntervalNextPageMin.Location = new System.Drawing.Point(150, 314);
+            this.IntervalNextPageMin.Name = "IntervalNextPageMin";
+            this.IntervalNextPageMin.Size = new System.Drawing.Size(50, 25);
+            //
+            // uiLabel7
+            //
+            this.uiLabel7.Location = new System.Drawing.Point(205, 316);
+            this.uiLabel7.Name = "uiLabel7";
+            this.uiLabel7.Size = new System.Drawing.Size(12, 22);
+            this.uiLabel7.Text = "-";
+            //
+            // IntervalNextPageMax
+            //
+            this.IntervalNextPageMax.Location = new System.Drawing.Point(220, 314);
+            this.IntervalNextPageMax.Name = "IntervalNextPageMax";
+            this.IntervalNextPageMax.Size = new System.Drawing.Size(50, 25);
+            //
+            // LblSecond2
+            //
+            this.LblSecond2.Location = new System.Drawing.Point(280, 316);
+            this.LblSecond2.Name = "LblSecond2";
+            this.LblSecond2.Size = new System.Drawing.Size(120, 22);
+            this.LblSecond2.Text = "seconds";
+            //
+            // LblIntervalDetail
+            //
+            this.LblIntervalDetail.Location = new System.Drawing.Point(10, 348);
+            this.LblIntervalDetail.Name = "LblIntervalDetail";
+            this.LblIntervalDetail.Size = new System.Drawing.Size(130, 22);
+            //
+            // IntervalDetailMin
+            //
+            this.IntervalDetailMin.Location = new System.Drawing.Point(150, 346);
+            this.IntervalDetailMin.Name = "IntervalDetailMin";
+            this.IntervalDetailMin.Size = new System.Drawing.Size(50, 25);
+            //
+            // uiLabel1
+            //
+            this.uiLabel1.Location = new System.Drawing.Point(205, 348);
+            this.uiLabel1.Name = "uiLabel1";
+            this.uiLabel1.Size = new System.Drawing.Size(12, 22);
+            this.uiLabel1.Text = "-";
+            //
+            // IntervalDetailMax
+            //
+            this.IntervalDetailMax.Location = new System.Drawing.Point(220, 346);
+            this.IntervalDetailMax.Name = "IntervalDetailMax";
+            this.IntervalDetailMax.Size = new System.Drawing.Size(50, 25);
+            //
+            // LblSecond3
+            //
+            this.LblSecond3.Location = new System.Drawing.Point(280, 348);
+            this.LblSecond3.Name = "LblSecond3";
+            this.LblSecond3.Size = new System.Drawing.Size(120, 22);
+            this.LblSecond3.Text = "seconds";
+            //
+            // BtnReset
+            //
+            this.BtnReset.Location = new System.Drawing.Point(10, 384);
+            this.BtnReset.Name = "BtnReset";
+            this.BtnReset.Size = new System.Drawing.Size(180, 32);
+            this.BtnReset.Text = "Reset to default";
+            this.BtnReset.Click += new System.EventHandler(this.BtnReset_Click);
+            //
+            // LblFilterUrls
+            //
+            this.LblFilterUrls.Location = new System.Drawing.Point(10, 10);
+            this.LblFilterUrls.Name = "LblFilterUrls";
+            this.LblFilterUrls.Size = new System.Drawing.Size(540, 22);
+            this.LblFilterUrls.Text = "Blocked addresses";
+            //
+            // FilterUrls
+            //
+            this.FilterUrls.Location = new System.Drawing.Point(10, 36);
+            this.FilterUrls.Name = "FilterUrls";
+            this.FilterUrls.Size = new System.Drawing.Size(540, 120);
+            this.FilterUrls.Multiline = true;
+            //
+            // FrmEncuentra24CostaRicaSetting
+            //
+            this.ClientSize = new System.Drawing.Size(580, 500);
+            this.Controls.Add(this.Tab1);
+            this.Tab1.BringToFront();
+            this.Name = "FrmEncuentra24CostaRicaSetting";
+            this.Load += new System.EventHandler(this.FrmInstagramSetting_Load);
+            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
+            this.Tab1.ResumeLayout(false);
+            this.TabOptions.ResumeLayout(false);
+            this.TabFilters.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+    }
+}
