@@ -15,7 +15,7 @@ namespace Tests
         /// <summary>A run saved mid-way: two targets left, three results of which one has no phone.</summary>
         private static AppSession Saved(string listId, bool processing)
         {
-            var session = new AppSession("c", "n", new AppSettings { IsSaveOnlyHasPhone = true, IntervalDetailMin = 2, IntervalDetailMax = 2 })
+            var session = new AppSession("c", "n", new AppSettings { IsSaveOnlyHasPhone = true, IntervalDetailMin = 3, IntervalDetailMax = 3 })
             {
                 IsProcessing = processing,
                 Category = "Hotels",
@@ -69,6 +69,7 @@ namespace Tests
         {
             var (plugin, service, listId) = await StartWithSaved(false);
             var form = plugin.FrmPlugin;
+            Assert.True(Ui.Get<UIButton>(form, "BtnContinue").Visible);
             var session = Ui.Get<AppSession>(form, "Session");
             var results = Ui.Get<AxScrape>(form, "Result").Datas;
 
