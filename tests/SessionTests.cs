@@ -30,19 +30,19 @@ namespace Tests
             return session;
         }
 
-        private static async System.Threading.Tasks.Task<(AppPlugin, LeadService, string)> StartWithSaved(bool processing)
+        private static async System.Threading.Tasks.Task<(AppPlugin, LeadService)> StartWithSaved(bool processing)
         {
             Ui.NewData();
             var service = new LeadService(Ui.Account);
             string listId = (await service.AddListAsync("Restaurants")).Id;
             File.WriteAllText(Ui.SessionFile, Newtonsoft.Json.JsonConvert.SerializeObject(Saved(listId, processing)));
-            return (await Ui.StartPlugin(), service, listId);
+            return (await Ui.StartPlugin(), service);
         }
 
         [Fact]
         public void SavedRunIsRestoredAndContinued() => Ui.Run(async () =>
         {
-            var (plugin, service, listId) = await StartWithSaved(true);
+            var (plugin, service) = await StartWithSaved(true);
             var form = plugin.FrmPlugin;
             Assert.True(Ui.Get<UIButton>(form, "BtnContinue").Visible);
             Assert.Equal("Hotels", Ui.Get<UIComboBox>(form, "Category").Text);
@@ -67,7 +67,7 @@ namespace Tests
         [Fact]
         public void LeadsGoIntoTheListsWithTheirCounts() => Ui.Run(async () =>
         {
-            var (plugin, service, listId) = await StartWithSaved(false);
+            var (plugin, service) = await StartWithSaved(false);
             var form = plugin.FrmPlugin;
             Assert.True(Ui.Get<UIButton>(form, "BtnContinue").Visible);
             var session = Ui.Get<AppSession>(form, "Session");
@@ -90,7 +90,7 @@ namespace Tests
         [Fact]
         public void ResultsExportAndOpen() => Ui.Run(async () =>
         {
-            var (plugin, service, listId) = await StartWithSaved(false);
+            var (plugin, service) = await StartWithSaved(false);
             var form = plugin.FrmPlugin;
             var export = Ui.Get<UIButton>(form, "BtnExportToExcel");
             Assert.True(export.Visible);

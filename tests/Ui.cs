@@ -94,13 +94,11 @@ namespace Tests
         public static T Get<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
 
-        /// <summary>A fresh host data folder, optionally holding a saved session of the account.</summary>
-        public static string NewData(AppSession session = null)
+        /// <summary>A fresh host data folder.</summary>
+        public static void NewData()
         {
             App.PathData = Path.Combine(Path.GetTempPath(), "plugin-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(App.PathSessions);
-            if (session != null) File.WriteAllText(SessionFile, JsonConvert.SerializeObject(session));
-            return App.PathData;
         }
 
         public static string SessionFile => Path.Combine(App.PathSessions, Account.Code + "_" + Account.Id + ".json");
