@@ -24,7 +24,7 @@ namespace Obsalin
             if (IsLastSessionNotCompleted)
             {
                 IsLastSessionNotCompleted = false;
-                if (ShowAskDialog("", BaseConfig<FormTranslations>.Current.SessionNotCompleted.Replace("", ToolName)))
+                if (ShowAskDialog("", BaseConfig<FormTranslations>.Current.SessionNotCompleted.Replace("%", ToolName)))
                 {
                     BtnContinue.Visible = true;
                     Log.Datas = Session.Logs;
@@ -66,6 +66,7 @@ namespace Obsalin
         private async void btnSetting_Click(object sender, EventArgs e)
         {
             var s = Session.Cfg.FilterUrls;
+            var cfg = Session.Cfg.Adapt<AppSettings>();
             FrmEncuentra24CostaRicaSetting FrmFilter = new(Session);
             FrmFilter.Render();
             FrmFilter.ShowDialog();
@@ -85,6 +86,7 @@ namespace Obsalin
                     await Browser.InitBrowser();
                 }
             }
+            else Session.Cfg = cfg;
             FrmFilter.Dispose();
         }
     }

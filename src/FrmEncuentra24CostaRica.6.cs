@@ -131,7 +131,7 @@ namespace Obsalin
                         }
                     }
                 }
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
                 containers = null;
 
                 return result;

@@ -93,7 +93,7 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 			num = 5;
 			timerSaveSetting.Enabled = true;
 			timerSaveToDb.Enabled = true;
-			Session.LastUpdate = DateTime.Now;
+			Session.LastUpdate = DateTime.UtcNow;
 			SaveSession(false);
 			num = 6;
 			await Browser.InitDriver("");
@@ -101,6 +101,7 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 		catch (Exception ex)
 		{
 			AddLog(string.Format("{0} - {1}", num, ex.Message), "EXCEPTION", true);
+			((Control)BtnProses).Enabled = true;
 		}
 	}
 }

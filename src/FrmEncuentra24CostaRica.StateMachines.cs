@@ -304,11 +304,6 @@ namespace Obsalin
                     }
                     if (!session.IsProcessing) return;
                     Step = 5;
-                    if (session.Targets.Count == 0)
-                    {
-                        Owner.StopScrape();
-                        return;
-                    }
                     await Owner.ToolExtract();
                 }
                 catch (Exception ex)

@@ -120,11 +120,13 @@ namespace Obsalin
                 Session.Cfg.IntervalDetailMin = Convert.ToInt32(IntervalDetailMin.Text);
                 Session.Cfg.IntervalDetailMax = Convert.ToInt32(IntervalDetailMax.Text);
                 Session.Cfg.FilterUrls = this.FilterUrls.Text;
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
             }
             catch (Exception ex)
             {
                 App.Debug(string.Format("{0},{1}", id, ex.Message), "FrmInformacionGeneralSetting.btnOK_Click");
+                ShowWarningDialog(ex.Message, false);
+                DialogResult = DialogResult.None;
             }
         }
 

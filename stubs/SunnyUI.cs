@@ -81,7 +81,17 @@ namespace Sunny.UI
         protected readonly UIButton btnOK = new UIButton { Name = "btnOK", Text = "OK" };
         protected readonly UIButton btnCancel = new UIButton { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
 
-        public bool IsOK { get; private set; }
+        private DialogResult result;
+
+        /// <summary>True when the dialog was closed with OK.</summary>
+        public bool IsOK => base.DialogResult == DialogResult.OK;
+
+        /// <summary>
+        /// OK sets it before its Click handlers run and the dialog closes with it after them; a handler
+        /// that sets it back to None keeps the dialog open, as on .NET (Mono closes a dialog as soon as
+        /// the form's own DialogResult is set).
+        /// </summary>
+        public new DialogResult DialogResult { get => result; set => result = value; }
 
         public UIEditForm()
         {
@@ -89,9 +99,16 @@ namespace Sunny.UI
             foot.Controls.Add(btnCancel);
             foot.Controls.Add(btnOK);
             Controls.Add(foot);
-            btnOK.Click += (sender, e) => { IsOK = true; DialogResult = DialogResult.OK; };
+            btnOK.Click += (sender, e) => DialogResult = DialogResult.OK;
             AcceptButton = btnOK;
             CancelButton = btnCancel;
+        }
+
+        /// <summary>By now the form's own handlers of OK are wired; this one runs after them.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            btnOK.Click += (sender, args) => base.DialogResult = DialogResult;
+            base.OnLoad(e);
         }
     }
 

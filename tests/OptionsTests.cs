@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Obsalin;
 using Sunny.UI;
@@ -39,20 +40,33 @@ namespace Tests
             Assert.NotSame(before, after);
             Assert.Equal(new[] { "ads.example", "track.example" }, after.FilterUrls);
 
+            Task corrected = null;
             answer = Ui.Answer<FrmEncuentra24CostaRicaSetting>(dialog =>
             {
                 Assert.Equal("5", dialog.Controls.Find("IntervalDetailMin", true)[0].Text);
                 Ui.Click(dialog, "BtnReset");
                 Assert.Equal("17", dialog.Controls.Find("IntervalDetailMin", true)[0].Text);
                 Set(dialog, "IntervalListMin", "abc");
+                var warning = Ui.AnswerOk();
                 Ui.Click(dialog, "btnOK");
+                Assert.True(warning.IsCompleted);
+                corrected = StillOpenThenCorrected(dialog);
             });
             Ui.Click(form, "BtnOtherOptions");
             await answer;
+            await corrected;
             cfg = Ui.Get<AppSession>(form, "Session").Cfg;
-            Assert.Equal((1, 5), (cfg.IntervalListMin, cfg.IntervalDetailMin));
+            Assert.Equal((4, 17), (cfg.IntervalListMin, cfg.IntervalDetailMin));
             Ui.Close(plugin);
         });
+
+        private static async Task StillOpenThenCorrected(Form dialog)
+        {
+            await Task.Delay(300);
+            Assert.True(dialog.Visible);
+            Set(dialog, "IntervalListMin", "4");
+            Ui.Click(dialog, "btnOK");
+        }
 
         [Fact]
         public void ClearCacheEmptiesTheBrowserFolderAndGoesBack() => Ui.Run(async () =>

@@ -25,6 +25,9 @@ namespace Tests
             Assert.False(Ui.Get<AppSession>(form, "Session").IsProcessing);
 
             Ui.Get<UIComboTreeView>(form, "SaveToList").Nodes[0].Checked = true;
+            Ui.Get<UITextBox>(form, "LimitResults").Text = "three";
+            start.PerformClick();
+            Assert.True(start.Enabled && start.Text == texts.Start);
             Ui.Get<UITextBox>(form, "LimitResults").Text = "3";
             Ui.Get<AxBrowser>(form, "Browser").Cfg.DefaultTimeout = 100;
             var log = Ui.Get<AxLog>(form, "Log");
@@ -35,11 +38,14 @@ namespace Tests
             await Ui.Until(() => log.Datas.Any(l => l.Message == texts.NoResultStop));
             Assert.Contains(texts.StopByUser, log.Datas.Select(l => l.Message));
 
+            var completed = Ui.AnswerOk();
             start.PerformClick();
             Assert.Equal(texts.Stop, start.Text);
             Assert.False(Ui.Get<UIComboBox>(form, "Category").Enabled);
-            await Ui.Until(() => start.Text == texts.Start && log.Datas.Count == 2);
-            Assert.Equal(new[] { texts.Starting, texts.NoResultStop }, log.Datas.Select(l => l.Message));
+            string done = await completed;
+            Assert.EndsWith(" completed.", done);
+            Assert.Equal(texts.Start, start.Text);
+            Assert.True(log.Datas.Select(l => l.Message).SequenceEqual(new[] { texts.Starting, texts.NoResultStop, done }));
             var session = Ui.Get<AppSession>(form, "Session");
             Assert.False(session.IsProcessing);
             Assert.Equal(3, session.TargetLimit);

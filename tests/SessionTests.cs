@@ -50,11 +50,12 @@ namespace Tests
             Assert.True(Ui.Get<UIComboTreeView>(form, "SaveToList").Nodes[0].Checked);
             Assert.Equal(3, Ui.Get<AxScrape>(form, "Result").Datas.Count);
 
+            var session = Ui.Get<AppSession>(form, "Session");
+            session.Targets.Insert(0, new LeadTarget("t0", "Target zero", "ads.example/t0", "c", ""));
             var completed = Ui.AnswerOk();
             Ui.Click(form, "BtnContinue");
             Assert.EndsWith(" completed.", await completed);
-            var session = Ui.Get<AppSession>(form, "Session");
-            Assert.Empty(session.Targets);
+            Assert.Equal("t0", session.Targets.Single().Id);
             var messages = Ui.Get<AxLog>(form, "Log").Datas.Select(l => l.Message).ToList();
             Assert.Contains(messages, m => m.EndsWith("Target one"));
             Assert.Contains(messages, m => m.EndsWith("Target two"));
