@@ -81,8 +81,6 @@ namespace Sunny.UI
         protected readonly UIButton btnOK = new UIButton { Name = "btnOK", Text = "OK" };
         protected readonly UIButton btnCancel = new UIButton { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
 
-        private DialogResult result;
-
         /// <summary>True when the dialog was closed with OK.</summary>
         public bool IsOK => base.DialogResult == DialogResult.OK;
 
@@ -91,7 +89,7 @@ namespace Sunny.UI
         /// that sets it back to None keeps the dialog open, as on .NET (Mono closes a dialog as soon as
         /// the form's own DialogResult is set).
         /// </summary>
-        public new DialogResult DialogResult { get => result; set => result = value; }
+        public new DialogResult DialogResult { get; set; }
 
         public UIEditForm()
         {
