@@ -290,9 +290,9 @@ namespace Obsalin
                         AddLog(string.Format("{0} {1}\n{2}", currentStep, leadTarget.Url, ex.Message), "쭚쭭쭭쭰쭭", true);
                     }
                     currentStep = 22;
-                    int m = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
-                    ShowWaiting(m);
-                    await Task.Delay(m * 1000);
+                    int seconds = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
+                    ShowWaiting(seconds);
+                    await Task.Delay(seconds * 1000);
                 }
                 currentStep = 23;
                 StopScrape();
@@ -301,9 +301,9 @@ namespace Obsalin
                 Session.LastUpdate = DateTime.UtcNow;
                 SaveSession(false);
                 currentStep = 24;
-                int timerInterval = 10000;
+                int timeout = 10000;
                 int waitCount = 0;
-                while (waitCount < timerInterval / 100 && Result.Datas.Where((Lead x) => x.Progres < 2).Count() != 0)
+                while (waitCount < timeout / 100 && Result.Datas.Where((Lead x) => x.Progres < 2).Count() != 0)
                 {
                     await Task.Delay(100);
                     waitCount++;

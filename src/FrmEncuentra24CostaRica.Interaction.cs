@@ -65,19 +65,19 @@ namespace Obsalin
 
         private async void btnSetting_Click(object sender, EventArgs e)
         {
-            var s = Session.Cfg.FilterUrls;
+            var filterUrls = Session.Cfg.FilterUrls;
             var cfg = Session.Cfg.Adapt<AppSettings>();
-            FrmEncuentra24CostaRicaSetting FrmFilter = new(Session);
-            FrmFilter.Render();
-            FrmFilter.ShowDialog();
+            FrmEncuentra24CostaRicaSetting frmSetting = new(Session);
+            frmSetting.Render();
+            frmSetting.ShowDialog();
 
 
-            if (FrmFilter.IsOK)
+            if (frmSetting.IsOK)
             {
                 SaveSession();
 
                 string current = Session.Cfg.FilterUrls;
-                if (s != current)
+                if (filterUrls != current)
                 {
                     if (Driver != null) Driver.DisposeAsync();
                     if (Browser != null) Browser.DisposeBrowser();
@@ -87,7 +87,7 @@ namespace Obsalin
                 }
             }
             else Session.Cfg = cfg;
-            FrmFilter.Dispose();
+            frmSetting.Dispose();
         }
     }
 }

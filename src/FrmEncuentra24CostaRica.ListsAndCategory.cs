@@ -9,7 +9,7 @@ namespace Obsalin
             await SetDataList(true);
         }
 
-        private async void OnTimerButtonClickWork(object sender, EventArgs e)
+        private async void ChangeCategory(object sender, EventArgs e)
         {
             int phase = 0;
             try

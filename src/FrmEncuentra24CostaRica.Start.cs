@@ -18,16 +18,16 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 			stepNumber = 1;
 			await SetDataList(false);
 			stepNumber = 2;
-			int totalPages = 10000;
-			int currentPage = 0;
-			while (currentPage < totalPages / 100)
+			int timeout = 10000;
+			int waitCount = 0;
+			while (waitCount < timeout / 100)
 			{
 				if (Browser != null)
 				{
 					break;
 				}
 				await Task.Delay(100);
-				currentPage++;
+				waitCount++;
 			}
 			stepNumber = 3;
 			await Browser.InitBrowser();
@@ -40,23 +40,23 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 
 	private async void BtnProsesClicked()
 	{
-		int num = 0;
+		int stepNumber = 0;
 		try
 		{
-			num = 1;
+			stepNumber = 1;
 			if (string.IsNullOrEmpty(((Control)SaveToList).Text))
 			{
 				ShowWarningDialog(BaseConfig<FormTranslations>.Current.SelectListBeforeStart, false);
 				return;
 			}
-			num = 2;
+			stepNumber = 2;
 			((Control)BtnProses).Enabled = false;
-			num = 3;
+			stepNumber = 3;
 			Session.Category = ((Control)Category).Text;
 			Session.TargetLimit = Convert.ToInt32(((Control)LimitResults).Text);
 			Session.IsDebug = IsDebug.Checked;
 			Session.IsLoadImage = IsLoadImages.Checked;
-			num = 4;
+			stepNumber = 4;
 			Session.LastProcess = "";
 			AddLog(BaseConfig<FormTranslations>.Current.Starting, "INFO", true);
 			((dynamic)FrmMenu).CreateRecordSession(Account, "S");
@@ -90,17 +90,17 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 			Session.JmlInsert = 0;
 			Session.JmlUpdate = 0;
 			Session.JmlIgnored = 0;
-			num = 5;
+			stepNumber = 5;
 			timerSaveSetting.Enabled = true;
 			timerSaveToDb.Enabled = true;
 			Session.LastUpdate = DateTime.UtcNow;
 			SaveSession(false);
-			num = 6;
+			stepNumber = 6;
 			await Browser.InitDriver("");
 		}
 		catch (Exception ex)
 		{
-			AddLog(string.Format("{0} - {1}", num, ex.Message), "EXCEPTION", true);
+			AddLog(string.Format("{0} - {1}", stepNumber, ex.Message), "EXCEPTION", true);
 			((Control)BtnProses).Enabled = true;
 		}
 	}

@@ -67,7 +67,7 @@ namespace Obsalin
             }
         }
 
-        private class StateMachineStub : VoidStateMachine
+        private class StartScrapeStateMachine : VoidStateMachine
         {
             public FrmEncuentra24CostaRica Owner;
 
@@ -78,15 +78,15 @@ namespace Obsalin
             }
         }
 
-        private class PendingStateMachine : VoidStateMachine
+        private class RefreshDataListStateMachine : VoidStateMachine
         {
-            public FrmEncuentra24CostaRica Form;
+            public FrmEncuentra24CostaRica Owner;
             public object sender;
             public EventArgs e;
 
             protected override Task Body()
             {
-                Form.RefreshDataList();
+                Owner.RefreshDataList();
                 return Task.CompletedTask;
             }
         }
@@ -104,7 +104,7 @@ namespace Obsalin
             }
         }
 
-        private class ClearCacheFlow : VoidStateMachine
+        private class ClearCacheStateMachine : VoidStateMachine
         {
             public FrmEncuentra24CostaRica Owner;
             public object sender;
@@ -119,18 +119,18 @@ namespace Obsalin
 
         private class CategoryChangeStateMachine : VoidStateMachine
         {
-            public FrmEncuentra24CostaRica Form;
+            public FrmEncuentra24CostaRica Owner;
             public object sender;
             public EventArgs e;
 
             protected override Task Body()
             {
-                Form.OnTimerButtonClickWork(sender, e);
+                Owner.ChangeCategory(sender, e);
                 return Task.CompletedTask;
             }
         }
 
-        private class ProcessAllPagesStateMachine : VoidStateMachine
+        private class StartStateMachine : VoidStateMachine
         {
             public FrmEncuentra24CostaRica Owner;
 
@@ -213,7 +213,7 @@ namespace Obsalin
         }
 
         /// <summary>Writes the session into its file, with the results and logs when SaveData.</summary>
-        private class SavePluginSettingsStateMachine : VoidStateMachine
+        private class SaveSessionStateMachine : VoidStateMachine
         {
             public FrmEncuentra24CostaRica Owner;
             public bool SaveData;

@@ -78,9 +78,9 @@ namespace Obsalin
 
         private void BtnRefreshList_Click(object sender, EventArgs e)
         {
-            var stateMachine = new PendingStateMachine();
+            var stateMachine = new RefreshDataListStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Form = this;
+            stateMachine.Owner = this;
             stateMachine.sender = sender;
             stateMachine.e = e;
             stateMachine.State = -1;
@@ -110,7 +110,7 @@ namespace Obsalin
 
         private void MnClearCache_Click(object sender, EventArgs e)
         {
-            var stateMachine = new ClearCacheFlow();
+            var stateMachine = new ClearCacheStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
             stateMachine.Owner = this;
             stateMachine.sender = sender;
@@ -127,7 +127,7 @@ namespace Obsalin
         {
             var stateMachine = new CategoryChangeStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
-            stateMachine.Form = this;
+            stateMachine.Owner = this;
             stateMachine.sender = sender;
             stateMachine.e = e;
             stateMachine.State = -1;
@@ -276,7 +276,7 @@ namespace Obsalin
 
         private void StartScrape()
         {
-            var stateMachine = new StateMachineStub();
+            var stateMachine = new StartScrapeStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
             stateMachine.Owner = this;
             stateMachine.State = -1;
@@ -290,7 +290,7 @@ namespace Obsalin
 
         public void SaveSession(bool SaveData = false)
         {
-            var stateMachine = new SavePluginSettingsStateMachine();
+            var stateMachine = new SaveSessionStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
             stateMachine.Owner = this;
             stateMachine.SaveData = SaveData;
@@ -320,7 +320,7 @@ namespace Obsalin
 
         public void Start()
         {
-            var stateMachine = new ProcessAllPagesStateMachine();
+            var stateMachine = new StartStateMachine();
             stateMachine.Builder = AsyncVoidMethodBuilder.Create();
             stateMachine.Owner = this;
             stateMachine.State = -1;

@@ -72,7 +72,7 @@ namespace Obsalin
             if (SdhInit) SetFilterPhoneInitial();
         }
 
-        private void FrmInstagramSetting_Load(object sender, EventArgs e)
+        private void FrmEncuentra24CostaRicaSetting_Load(object sender, EventArgs e)
         {
             SetCfg(Session.Cfg);
             SdhInit = true;
@@ -92,15 +92,15 @@ namespace Obsalin
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            int id = 0;
+            int step = 0;
             try
             {
-                id = 1;
+                step = 1;
 
                 Session.Cfg.PhoneFormat = this.PhoneFormat.Text;
                 Session.Cfg.FilterPhoneInitial = this.FilterPhoneInitial.Text;
 
-                id = 2;
+                step = 2;
 
                 if (IntervalListMin.Text == "า") IntervalListMin.Text = "1";
                 if (IntervalListMax.Text == "ฒ") IntervalListMax.Text = "2";
@@ -110,7 +110,7 @@ namespace Obsalin
                 if (IntervalDetailMax.Text == "ี") IntervalDetailMax.Text = "21";
                 if (StringHelper.Right(FilterUrls.Text, 1) == "|") FilterUrls.Text = StringHelper.Left(FilterUrls.Text, FilterUrls.Text.Length - 1);
 
-                id = 3;
+                step = 3;
 
                 Session.Cfg.IsSaveOnlyHasPhone = IsSaveOnlyHasPhone.Checked;
                 Session.Cfg.IntervalListMin = Convert.ToInt32(IntervalListMin.Text);
@@ -124,7 +124,7 @@ namespace Obsalin
             }
             catch (Exception ex)
             {
-                App.Debug(string.Format("{0},{1}", id, ex.Message), "FrmInformacionGeneralSetting.btnOK_Click");
+                App.Debug(string.Format("{0},{1}", step, ex.Message), "FrmEncuentra24CostaRicaSetting.btnOK_Click");
                 ShowWarningDialog(ex.Message, false);
                 DialogResult = DialogResult.None;
             }
