@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Obsalin;
 
 namespace Obsalin
 {
@@ -34,7 +33,7 @@ namespace Obsalin
         }
         public void Stop()
         {
-            ((System.Windows.Forms.Form)this.FrmPlugin).Close();
+            this.FrmPlugin.Close();
         }
         public void ResetCount()
         {

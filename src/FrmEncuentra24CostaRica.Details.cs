@@ -38,8 +38,7 @@ namespace Obsalin
                     try
                     {
                         currentStep = 3;
-                        LeadTarget s = leadTarget;
-                        Lead lead = s.Adapt<Lead>();
+                        Lead lead = leadTarget.Adapt<Lead>();
                         counter += 1;
                         lastUrl = lead.Url;
                         AddLog(string.Format("{0} {1}/{2} {3}", Sunny.UI.BaseConfig<FormTranslations>.Current.GetDetail, counter, total, lead.Name), "燊燭燥燬", true);
@@ -78,7 +77,7 @@ namespace Obsalin
                                 if (Result.Datas.Where((Lead x) => x.ExtId == lead.ExtId).FirstOrDefault() != null)
                                 {
                                     AddLog(string.Format("{0} {1}\n{2}", currentStep, lead.Url, Sunny.UI.BaseConfig<FormTranslations>.Current.DuplicateData), "౾౿", true);
-                                    Session.Targets.RemoveAll((LeadTarget x) => x.Id == s.Id);
+                                    Session.Targets.RemoveAll((LeadTarget x) => x.Id == leadTarget.Id);
                                 }
                                 else
                                 {
@@ -262,7 +261,7 @@ namespace Obsalin
                                     lead.Country = "Costa Rica";
                                     lead.Category = Session.Category;
                                     currentStep = 19;
-                                    Session.Targets.RemoveAll((LeadTarget x) => x.Id == s.Id);
+                                    Session.Targets.RemoveAll((LeadTarget x) => x.Id == leadTarget.Id);
                                     Result.AddData(lead);
                                     Session.LastUpdate = DateTime.UtcNow;
                                     SaveSession(false);

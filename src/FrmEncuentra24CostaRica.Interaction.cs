@@ -5,8 +5,6 @@ using Sunny.UI;
 using System;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
 using Mapster;
 using AngleSharp.Common;
 using Microsoft.Web.WebView2.WinForms;
@@ -28,10 +26,10 @@ namespace Obsalin
                 {
                     BtnContinue.Visible = true;
                     Log.Datas = Session.Logs;
-                    Log.AdaPerubahan = !true;
+                    Log.AdaPerubahan = false;
 
                     Result.Datas = Session.Results;
-                    Result.AdaPerubahan = !true;
+                    Result.AdaPerubahan = false;
 
                     ((dynamic)FrmMenu).DoLogin(Account, Result.Datas.Count.ToString());
                     timerSaveSetting.Enabled = true;
@@ -52,13 +50,13 @@ namespace Obsalin
             Session.Results = new();
 
             Log.Datas = Session.Logs;
-            Log.AdaPerubahan = !true;
+            Log.AdaPerubahan = false;
 
             Result.Datas = Session.Results;
-            Result.AdaPerubahan = !true;
+            Result.AdaPerubahan = false;
 
             Session.LastUpdate = DateTime.UtcNow;
-            timerSaveSetting.Enabled = !false;
+            timerSaveSetting.Enabled = true;
             await Browser.InitDriver(string.Empty);
         }
 #endregion

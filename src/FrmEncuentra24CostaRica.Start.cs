@@ -44,16 +44,16 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 		try
 		{
 			stepNumber = 1;
-			if (string.IsNullOrEmpty(((Control)SaveToList).Text))
+			if (string.IsNullOrEmpty(SaveToList.Text))
 			{
 				ShowWarningDialog(BaseConfig<FormTranslations>.Current.SelectListBeforeStart, false);
 				return;
 			}
 			stepNumber = 2;
-			((Control)BtnProses).Enabled = false;
+			BtnProses.Enabled = false;
 			stepNumber = 3;
-			Session.Category = ((Control)Category).Text;
-			Session.TargetLimit = Convert.ToInt32(((Control)LimitResults).Text);
+			Session.Category = Category.Text;
+			Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
 			Session.IsDebug = IsDebug.Checked;
 			Session.IsLoadImage = IsLoadImages.Checked;
 			stepNumber = 4;
@@ -63,30 +63,30 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 			Log.ClearData();
 			Result.ClearData();
 			Session.Targets.Clear();
-			if (((Control)LimitResults).Text == "0")
+			if (LimitResults.Text == "0")
 			{
-				((Control)LimitResults).Text = "10";
+				LimitResults.Text = "10";
 			}
 			Session.SearchKeyword = "";
-			Session.Category = ((Control)Category).Text;
-			Session.TargetLimit = Convert.ToInt32(((Control)LimitResults).Text);
+			Session.Category = Category.Text;
+			Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
 			Session.ListIds = TreeviewHelper.Descendants(SaveToList.Nodes).Where((TreeNode n) => n.Checked).Select((TreeNode n) => n.Name).ToList();
 			Session.ListIdsStr = TreeviewHelper.Descendants(SaveToList.Nodes).Where((TreeNode n) => n.Checked).Select((TreeNode n) => n.Text).ToList();
 			Session.IsDebug = IsDebug.Checked;
-			((Control)Category).Enabled = false;
-			((Control)LimitResults).Enabled = false;
-			((Control)SaveToList).Enabled = false;
-			((Control)BtnAddList).Enabled = false;
-			((Control)BtnRefreshList).Enabled = false;
-			((Control)BtnOtherOptions).Enabled = false;
-			((Control)BtnActions).Enabled = false;
-			((Control)Progres).Visible = false;
-			((Control)BtnExportToExcel).Visible = Result.Datas.Count > 0;
+			Category.Enabled = false;
+			LimitResults.Enabled = false;
+			SaveToList.Enabled = false;
+			BtnAddList.Enabled = false;
+			BtnRefreshList.Enabled = false;
+			BtnOtherOptions.Enabled = false;
+			BtnActions.Enabled = false;
+			Progres.Visible = false;
+			BtnExportToExcel.Visible = Result.Datas.Count > 0;
 			Session.Page = 1;
 			Session.ScrollKe = 1;
 			Session.IsProcessing = true;
 			Session.IsStopScroll = false;
-			((Control)BtnProses).Text = BaseConfig<FormTranslations>.Current.Stop;
+			BtnProses.Text = BaseConfig<FormTranslations>.Current.Stop;
 			Session.JmlInsert = 0;
 			Session.JmlUpdate = 0;
 			Session.JmlIgnored = 0;
@@ -101,7 +101,7 @@ public partial class FrmEncuentra24CostaRica : FrmWithCallBack
 		catch (Exception ex)
 		{
 			AddLog(string.Format("{0} - {1}", stepNumber, ex.Message), "EXCEPTION", true);
-			((Control)BtnProses).Enabled = true;
+			BtnProses.Enabled = true;
 		}
 	}
 }

@@ -29,14 +29,12 @@ namespace Obsalin
             BaseUrl = Module1.SERT("꧵ꧩꧩꧭꧮꦧꦲꦲꧪꧪꧪ꦳꧸꧳ꧾꧨ꧸꧳ꧩꧯꧼꦯꦩ꦳ꧾ꧲꧰ꦲꧾ꧲ꧮꧩꧼꦰꧯ꧴ꧾꧼꦰ꧸ꧮ", 1652861341);
             CountNewMessage = 0;
             IsLastSessionNotCompleted = false;
-            var timer = new System.Timers.Timer();
-            timer.Interval = 30000.0;
-            timer.Enabled = false;
-            timerSaveSetting = timer;
-            var timer2 = new System.Timers.Timer();
-            timer2.Interval = 3000.0;
-            timer2.Enabled = false;
-            timerSaveToDb = timer2;
+            timerSaveSetting = new System.Timers.Timer();
+            timerSaveSetting.Interval = 30000.0;
+            timerSaveSetting.Enabled = false;
+            timerSaveToDb = new System.Timers.Timer();
+            timerSaveToDb.Interval = 3000.0;
+            timerSaveToDb.Enabled = false;
             InitializeComponent();
             if (FormAccountSites.FormAccountSite == null)
             {

@@ -81,8 +81,7 @@ namespace Obsalin
 
         private void BtnReset_Click(object sender, EventArgs e)
         {
-            AppSettings cfg = new AppSettings();
-            SetCfg(cfg);
+            SetCfg(new AppSettings());
         }
 
         private void IsSaveOnlyHasPhone_CheckedChanged(object sender, EventArgs e)
@@ -191,8 +190,7 @@ namespace Obsalin
 
                         for (int i = 0; i < tmps.Length; i += 1)
                         {
-                            var st = tmps[i];
-                            nPhones.Add(tmpInitial + st + "()");
+                            nPhones.Add(tmpInitial + tmps[i] + "()");
                         }
                         initial = string.Join(" หห", nPhones);
                     }
