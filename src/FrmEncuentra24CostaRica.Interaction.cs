@@ -63,7 +63,6 @@ namespace Obsalin
 
         private async void btnSetting_Click(object sender, EventArgs e)
         {
-            var filterUrls = Session.Cfg.FilterUrls;
             var cfg = Session.Cfg.Adapt<AppSettings>();
             FrmEncuentra24CostaRicaSetting frmSetting = new(Session);
             frmSetting.Render();
@@ -75,7 +74,7 @@ namespace Obsalin
                 SaveSession();
 
                 string current = Session.Cfg.FilterUrls;
-                if (filterUrls != current)
+                if (cfg.FilterUrls != current)
                 {
                     if (Driver != null) Driver.DisposeAsync();
                     if (Browser != null) Browser.DisposeBrowser();
